@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+using excel = Microsoft.Office.Interop.Excel;
+using Excel = Microsoft.Office.Interop.Excel;
+namespace orange.toc {
+    internal class XlsxGenerate : ITocGenerate {
+        [DllImport("User32.dll", CharSet = CharSet.Auto)]
+        public static extern int GetWindowThreadProcessId(IntPtr hwnd, out int ID);
+
+        /// <summary>
+        /// Finds the process that owns the Excel main window and kills it, because Quit alone can
+        /// leave EXCEL.EXE running while COM references are alive. Errors are only written to the
+        /// console.
+        /// </summary>
+        public static void KillSpecialExcel(Excel.Application app) {
+            try {
+                if (app != null) {
+                    int tempExcelID;
+                    GetWindowThreadProcessId(new IntPtr(app.Hwnd), out tempExcelID);
+                    System.Diagnostics.Process.GetProcessById(tempExcelID).Kill();
+                }
+            } catch (Exception err) {
+                Console.WriteLine("Delete Excel Process Error:" + err.Message);
+            }
+
+        }
+
+        void FillCells(excel.Worksheet worksheet,List<BookmarkItem> bookmarkItems) {
+            string[] firstRowNames = new string[] { "序号", "资料名称", "页码" };
+            int colCount = firstRowNames.Length;
+            // The first bookmark's title names the sheet, so an empty list throws here.
+            string bookName = bookmarkItems[0].title + "目录";
+            ((excel.Range)worksheet.Columns[1, Type.Missing]).ColumnWidth = 10;
+            ((excel.Range)worksheet.Columns[2, Type.Missing]).ColumnWidth = 60;
+            ((excel.Range)worksheet.Columns[3, Type.Missing]).ColumnWidth = 10;
+
+            // Row 1 spans all three columns as the title banner; the column headers go in row 2
+            // and entries start at row 3.
+            excel.Range headerRange = worksheet.get_Range(worksheet.Cells[1, 1], worksheet.Cells[1, colCount]);
+            headerRange.Merge();
+            headerRange.Cells[1, 1] = bookName;
+            headerRange.Font.Size = 26;
+            headerRange.Font.Name = "宋体";
+            headerRange.WrapText = true;
+            headerRange.RowHeight = 50;
+            headerRange.VerticalAlignment = excel.XlVAlign.xlVAlignCenter;
+            headerRange.HorizontalAlignment = excel.XlHAlign.xlHAlignCenter;
+            //填充表头
+            int firstRowNamesIndex = 2;
+            for(int i = 0; i < colCount; i++) {
+                worksheet.Cells[firstRowNamesIndex, i + 1] = firstRowNames[i];
+                excel.Range range = ((excel.Range)worksheet.Cells[firstRowNamesIndex, i + 1]);
+                range.HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
+                range.RowHeight = 30;
+            }
+            #region 给单元格赋值
+            for (int i = 0; i < bookmarkItems.Count; i++) {
+                BookmarkItem item = bookmarkItems[i];
+                // A title such as "3.Contract" is split into a serial number 3 in column 1 and the
+                // name "Contract" in column 2. Text after a second dot is dropped, and a
+                // non-numeric prefix makes int.Parse throw.
+                string[] strs = item.title.Split('.');
+                int rownumber = firstRowNamesIndex + i + 1;
+                excel.Range cell1Range = ((excel.Range)worksheet.Cells[rownumber, 1]);
+                excel.Range cell2Range = ((excel.Range)worksheet.Cells[rownumber, 2]);
+                excel.Range cell3Range = ((excel.Range)worksheet.Cells[rownumber, 3]);
+                cell1Range.HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
+                cell2Range.HorizontalAlignment = Excel.XlHAlign.xlHAlignLeft;
+                cell3Range.HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
+                cell2Range.WrapText = true;
+                cell2Range.RowHeight = 30;
+                if(strs.Length > 1) {
+                    worksheet.Cells[rownumber, 1] = int.Parse(strs[0]);
+                    worksheet.Cells[rownumber, 2] = strs[1];
+                } else {
+                    worksheet.Cells[rownumber, 2] = item.title;
+                }
+                // The page must parse as an integer, or this throws.
+                worksheet.Cells[rownumber, 3] = int.Parse(item.page);
+            }
+            //画格线
+            #endregion
+            int rowCount = worksheet.UsedRange.CurrentRegion.Rows.Count;
+            worksheet.get_Range(worksheet.Cells[1, 1], worksheet.Cells[rowCount, colCount]).Borders.LineStyle = 1;
+
+        }
+
+        public string Generate(string targetFilePath, List<BookmarkItem> bookmarkItems) {
+            // The workbook is saved and closed, Excel is quit, and the process is then killed by
+            // its window handle in case it stays running.
+            excel.Application excelApp = new excel.Application();
+            excel.Workbook workbook = excelApp.Workbooks.Add(true);
+            excel.Worksheet worksheet = workbook.Worksheets.Add();
+            //填充单元格
+            FillCells(worksheet, bookmarkItems);
+            workbook.SaveAs(targetFilePath);
+            workbook.Close();
+            excelApp.Quit();
+            KillSpecialExcel(excelApp);
+            return targetFilePath;
+        }
+
+    }
+}
