@@ -169,7 +169,7 @@ namespace orange
             // extension.
             string pardir = Path.GetDirectoryName(Path.GetDirectoryName(filepath));
             string dirname = Path.GetFileName(Path.GetDirectoryName(filepath));
-            return Path.Join(pardir, dirname + "." + ext);
+            return Path.Combine(pardir, dirname + "." + ext);
         }
         public static string Merge(List<string> fileList, bool keepBookmark, bool addEvenPage, bool keepTmpPdf)
         {

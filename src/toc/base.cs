@@ -4,12 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 
 namespace orange.toc {
-    struct BookmarkItem {
-        public string title;
-        public string page;
-    }
-
-
     class BaseToc {
         private List<BookmarkItem> bookmarkItems;
 
