@@ -31,8 +31,9 @@ namespace orange {
         static string Query(string wmiClass, string property) {
             ManagementObjectSearcher searcher = new("SELECT " + property + " FROM " + wmiClass);
             foreach (ManagementObject mo in searcher.Get()) {
-                if (mo[property] != null && mo[property].ToString().Trim() != "") {
-                    return mo[property].ToString().Trim();
+                string value = mo[property]?.ToString().Trim();
+                if (!string.IsNullOrEmpty(value)) {
+                    return value;
                 }
             }
             return "";
