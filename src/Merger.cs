@@ -24,9 +24,8 @@ namespace orange
         }
         private static List<string> FilterConvertExt(List<string> filePaths)
         {
-            // The match is case-sensitive, so ".DOCX" or ".TXT" is not converted and goes to the
-            // merger as though it were a PDF.
-            HashSet<string> extSet = new HashSet<string>() { ".docx", ".doc", ".txt" };
+            // The match ignores case, so ".DOCX" or ".TXT" is converted too.
+            HashSet<string> extSet = new HashSet<string>(StringComparer.OrdinalIgnoreCase) { ".docx", ".doc", ".txt" };
             List<string> convertFilePaths = new List<string>();
             foreach (string filePath in filePaths)
             {
@@ -121,11 +120,7 @@ namespace orange
                 for (int i = 1; i < sourcePageCount + 1; i++)
                 {
                     PdfPage page = reader.GetPage(i);
-                    // Rotation is cleared before copying, so every page is added upright.
-                    if (page.GetRotation() != 0)
-                    {
-                        page.SetRotation(0);
-                    }
+                    // The page keeps its rotation, so a page turned to show upright stays upright.
                     PdfPage newPage = reader.GetPage(i).CopyTo(pdfDoc);
                     pdfDoc.AddPage(newPage);
                 }
@@ -244,9 +239,9 @@ namespace orange
 
                     DocumentFormat.OpenXml.Wordprocessing.AltChunk altChunk = new DocumentFormat.OpenXml.Wordprocessing.AltChunk();
                     altChunk.Id = altChunkId;
-                    // Chunks are appended at the end of the body in list order, after the base
-                    // file's content.
-                    document.Body.Append(altChunk);
+                    // Chunks go at the end of the body in list order, after the base file's content
+                    // and before its final section properties.
+                    document.Body.InsertBefore(altChunk, document.Body.GetFirstChild<SectionProperties>());
                     document.Save();
                     i += 1;
                     altChunkId = altChunkIdPrefix + i.ToString();

@@ -77,6 +77,8 @@ namespace orange
                 Rectangle pageSize = page.GetPageSizeWithRotation();
                 float pageWidth = pageSize.GetWidth();
                 float pageHeight = pageSize.GetHeight();
+                // Drawing then follows the page's rotation, in the coordinates of the page as shown.
+                page.SetIgnorePageRotationForContent(true);
                 // The page index is passed in so positions such as corners or margins can differ
                 // between odd and even pages.
                 var rec = pagenumberPos.GetPos(pageIndex, pageWidth, pageHeight, margin);

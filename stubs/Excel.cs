@@ -24,7 +24,7 @@ namespace Microsoft.Office.Interop.Excel {
         XLWorkbook book = new();
         public Worksheets Worksheets => new Worksheets { book = book };
         public void SaveAs(object Filename) => book.SaveAs((string)Filename);
-        public void Close() => book.Dispose();
+        public void Close(object SaveChanges = null) => book.Dispose();
     }
 
     public class Worksheets {

@@ -35,12 +35,15 @@ namespace iText.Kernel.Pdf {
         public static readonly PdfName Dests = new PdfName { name = "/Dests" };
     }
 
-    public class PdfDocument {
+    public class PdfDocument : System.IDisposable {
         internal S.PdfDocument pdf;
         PdfWriter writer;
         PdfOutline outlines;
         readonly SortedDictionary<string, S.PdfItem> newNames = new(System.StringComparer.Ordinal);
         readonly Dictionary<S.PdfPage, XGraphics> graphics = new();
+        // Pages whose drawing follows their rotation.
+        internal readonly HashSet<S.PdfPage> upright = new();
+        bool closed;
 
         public PdfDocument(PdfWriter writer) {
             pdf = new S.PdfDocument();
@@ -81,7 +84,11 @@ namespace iText.Kernel.Pdf {
         public PdfPage AddPage(PdfPage page) => new PdfPage(pdf.Pages.Add(page.page), this);
 
         public void InitializeOutlines() => GetOutlines(false);
-        public PdfOutline GetOutlines(bool updateOutlines) => outlines ??= ReadOutline(pdf.Internals.Catalog.Elements.GetDictionary("/Outlines"));
+        // A document that is only read and has no outline tree gives null.
+        public PdfOutline GetOutlines(bool updateOutlines) {
+            S.PdfDictionary root = pdf.Internals.Catalog.Elements.GetDictionary("/Outlines");
+            return root == null && writer == null ? null : outlines ??= ReadOutline(root);
+        }
 
         static PdfOutline ReadOutline(S.PdfDictionary dict) {
             PdfOutline outline = new(dict?.Elements.GetString("/Title"));
@@ -105,7 +112,10 @@ namespace iText.Kernel.Pdf {
             return g;
         }
 
+        public void Dispose() => Close();
         public void Close() {
+            if (closed) return;
+            closed = true;
             foreach (XGraphics g in graphics.Values) {
                 g.Dispose();
             }
@@ -173,11 +183,6 @@ namespace iText.Kernel.Pdf {
             this.document = document;
         }
 
-        public int GetRotation() => page.Rotate;
-        public PdfPage SetRotation(int degAngle) {
-            page.Rotate = degAngle;
-            return this;
-        }
         // The copy is made when the target document adds the page.
         public PdfPage CopyTo(PdfDocument toDocument) => new PdfPage(page, toDocument);
         public Rectangle GetPageSizeWithRotation() {
@@ -185,6 +190,18 @@ namespace iText.Kernel.Pdf {
             return page.Rotate % 180 == 0 ? new Rectangle((float)box.Width, (float)box.Height) : new Rectangle((float)box.Height, (float)box.Width);
         }
         internal XGraphics Graphics() => document.Graphics(page);
+        // Turns later drawing with the page, so coordinates are those of the page as shown.
+        public PdfPage SetIgnorePageRotationForContent(bool ignorePageRotationForContent) {
+            int rotation = (page.Rotate % 360 + 360) % 360;
+            if (ignorePageRotationForContent && rotation != 0 && document.upright.Add(page)) {
+                XGraphics g = Graphics();
+                g.TranslateTransform(rotation >= 180 ? page.MediaBox.Width : 0, rotation <= 180 ? page.MediaBox.Height : 0);
+                g.RotateTransform(-rotation);
+            }
+            return this;
+        }
+        // The height that iText's y is measured up from, in XGraphics' top-down space.
+        internal double Height() => document.upright.Contains(page) ? GetPageSizeWithRotation().GetHeight() : Graphics().PageSize.Height;
     }
 
     public class PdfOutline {
@@ -304,7 +321,7 @@ namespace iText.Kernel.Utils {
             }
             if (mergeOutlines) {
                 IDictionary<string, PdfObject> names = from.GetCatalog().GetNameTree(PdfName.Dests).GetNames();
-                foreach (PdfOutline outline in from.GetOutlines(false).children) {
+                foreach (PdfOutline outline in from.GetOutlines(false)?.children ?? new()) {
                     document.GetOutlines(false).children.Add(Copy(outline, from, names, copies));
                 }
             }
@@ -381,14 +398,18 @@ namespace iText.Kernel.Pdf.Canvas {
         XGraphics graphics;
         XColor fillColor;
         XRect rectangle;
-        public PdfCanvas(PdfPage page) { graphics = page.Graphics(); }
+        double height;
+        public PdfCanvas(PdfPage page) {
+            graphics = page.Graphics();
+            height = page.Height();
+        }
 
         public PdfCanvas SetFillColor(Colors.Color color) {
             fillColor = color.color;
             return this;
         }
         public PdfCanvas Rectangle(double x, double y, double width, double height) {
-            rectangle = new XRect(x, graphics.PageSize.Height - y - height, width, height);
+            rectangle = new XRect(x, this.height - y - height, width, height);
             return this;
         }
         public PdfCanvas Fill() {
@@ -430,9 +451,9 @@ namespace iText.Layout {
         // Draws the text on page pageNumber, centred on (x, y) on both axes.
         public Document ShowTextAligned(Element.Paragraph p, float x, float y, int pageNumber,
             Properties.TextAlignment textAlign, Properties.VerticalAlignment vertAlign, float radAngle) {
-            XGraphics graphics = pdfDocument.GetPage(pageNumber).Graphics();
-            graphics.DrawString(p.text, new XFont(p.font.family, p.fontSize), XBrushes.Black,
-                new XPoint(x, graphics.PageSize.Height - y), XStringFormats.Center);
+            PdfPage page = pdfDocument.GetPage(pageNumber);
+            page.Graphics().DrawString(p.text, new XFont(p.font.family, p.fontSize), XBrushes.Black,
+                new XPoint(x, page.Height() - y), XStringFormats.Center);
             return this;
         }
         public void Close() => pdfDocument.Close();

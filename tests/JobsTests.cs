@@ -30,6 +30,13 @@ namespace orange.Tests {
             return path;
         }
 
+        // Page page is shown a quarter turn clockwise.
+        static void Rotate(string pdf, int page) {
+            using PdfSharp.Pdf.PdfDocument doc = PdfReader.Open(pdf);
+            doc.Pages[page - 1].Rotate = 90;
+            doc.Save(pdf);
+        }
+
         string File(string name, string text) {
             string path = Path.Combine(dir, name);
             System.IO.File.WriteAllText(path, text);
@@ -86,19 +93,23 @@ namespace orange.Tests {
         }
 
         [Fact]
-        public void PageNumbersChangeSidesBetweenOddAndEvenPages() {
-            string result = Pagenumber.Add(Pdf("a.pdf", 595, 595), PagenumberPos.PageMargin, PagenumberStyle.Decoration);
+        public void PageNumbersChangeSidesBetweenOddAndEvenPagesAsShown() {
+            string pdf = Pdf("a.pdf", 595, 595, 595);
+            Rotate(pdf, 3);
+            string result = Pagenumber.Add(pdf, PagenumberPos.PageMargin, PagenumberStyle.Decoration);
             Assert.Equal(Path.Combine(dir, "添加页码_a_横线装饰_页中部边上.pdf"), result);
             string words = Run("pdftotext", "-bbox \"" + result + "\" -");
             Assert.Contains("— 1 —", Text(result, 1));
-            // The number sits 30 pt in from the right edge on odd pages and from the left on even ones, halfway down.
-            foreach (Match m in Regex.Matches(words, "xMin=\"([\\d.]+)\" yMin=\"([\\d.]+)\" xMax=\"([\\d.]+)\" yMax=\"([\\d.]+)\">([12])<")) {
+            // The number sits 30 pt in from the right edge on odd pages and from the left on even ones, halfway down;
+            // page 3 is shown turned to 842 by 595.
+            foreach (Match m in Regex.Matches(words, "xMin=\"([\\d.]+)\" yMin=\"([\\d.]+)\" xMax=\"([\\d.]+)\" yMax=\"([\\d.]+)\">([123])<")) {
                 double x = (double.Parse(m.Groups[1].Value) + double.Parse(m.Groups[3].Value)) / 2;
                 double y = (double.Parse(m.Groups[2].Value) + double.Parse(m.Groups[4].Value)) / 2;
-                Assert.InRange(x, m.Groups[5].Value == "1" ? 555 : 20, m.Groups[5].Value == "1" ? 575 : 40);
-                Assert.InRange(y, 411, 431);
+                double[] expected = m.Groups[5].Value switch { "1" => new[] { 565, 421.0 }, "2" => new[] { 30, 421.0 }, _ => new[] { 812, 297.5 } };
+                Assert.InRange(x, expected[0] - 10, expected[0] + 10);
+                Assert.InRange(y, expected[1] - 10, expected[1] + 10);
             }
-            Assert.Equal(2, Regex.Matches(words, ">[12]<").Count);
+            Assert.Equal(3, Regex.Matches(words, ">[123]<").Count);
         }
 
         [Fact]
@@ -112,9 +123,12 @@ namespace orange.Tests {
         }
 
         [Fact]
-        public void MergeWithoutBookmarksGivesEachFileOneBookmarkCountingPadPages() {
-            string merged = Merger.Merge(new() { Pdf("a.pdf", 301), Pdf("b.pdf", 302, 303) }, false, true, false);
+        public void MergeWithoutBookmarksGivesEachFileOneBookmarkCountingPadPagesAndKeepsRotation() {
+            string b = Pdf("b.pdf", 302, 303);
+            Rotate(b, 2);
+            string merged = Merger.Merge(new() { Pdf("a.pdf", 301), b }, false, true, false);
             Assert.Equal(new[] { 301, 595, 302, 303 }, Widths(merged));
+            Assert.Contains("Page    4 rot:   90", Run("pdfinfo", $"-f 4 -l 4 \"{merged}\""));
             Assert.Equal(new[] { "0 parts 1", "1 a 1", "1 b 3" }, Bookmarks(merged));
         }
 
@@ -124,6 +138,7 @@ namespace orange.Tests {
             string toc = Toc.Generate(merged, TocFormat.Txt);
             Assert.Equal(Path.Combine(Path.GetDirectoryName(dir), "目录_parts.txt"), toc);
             Assert.Equal(new[] { "parts\t1", "a\t1", "b\t3" }, System.IO.File.ReadAllLines(toc));
+            Assert.Empty(System.IO.File.ReadAllLines(Toc.Generate(Pdf("plain.pdf", 301), TocFormat.Txt)));
         }
 
         [Fact]
@@ -143,7 +158,7 @@ namespace orange.Tests {
         public void MergeConvertsWordAndTextFilesInListOrderAndDeletesTheTemporaryPdfs() {
             string docx = Converter.Convert(File("1.txt", "first part"), ConvertType.ToDocx);
             System.IO.File.Delete(Path.Combine(dir, "1.txt"));
-            string merged = Merger.Merge(new() { docx, File("2.txt", "second part"), Pdf("3.pdf", 301) }, true, false, false);
+            string merged = Merger.Merge(new() { docx, File("2.TXT", "second part"), Pdf("3.pdf", 301) }, true, false, false);
             Assert.Contains("first part", Text(merged, 1));
             Assert.Contains("second part", Text(merged, 2));
             Assert.Equal(301, Widths(merged)[2]);
@@ -186,13 +201,13 @@ namespace orange.Tests {
 
         [Fact]
         public void XlsxTableOfContentsSplitsSerialNumbersAndDrawsBorders() {
-            string merged = Merger.Merge(new() { Pdf("资料/1.合同.pdf", 301), Pdf("资料/附件.pdf", 302) }, false, false, false);
+            string merged = Merger.Merge(new() { Pdf("资料/1.合同 v2.0.pdf", 301), Pdf("资料/附件 v1.5.pdf", 302) }, false, false, false);
             using XLWorkbook book = new(Toc.Generate(merged, TocFormat.Xlsx));
             IXLWorksheet sheet = book.Worksheets.First();
             Assert.True(sheet.Range("A1:C1").IsMerged());
             Assert.Equal("资料目录", sheet.Cell(1, 1).GetString());
             string Row(int row) => string.Join("|", Enumerable.Range(1, 3).Select(c => sheet.Cell(row, c).Value.ToString()));
-            Assert.Equal(new[] { "序号|资料名称|页码", "|资料|1", "1|合同|1", "|附件|2" }, Enumerable.Range(2, 4).Select(Row));
+            Assert.Equal(new[] { "序号|资料名称|页码", "|资料|1", "1|合同 v2.0|1", "|附件 v1.5|2" }, Enumerable.Range(2, 4).Select(Row));
             Assert.Equal(XLDataType.Number, sheet.Cell(4, 1).DataType);
             Assert.Equal(XLBorderStyleValues.Thin, sheet.Cell(5, 3).Style.Border.BottomBorder);
         }

@@ -57,10 +57,10 @@ namespace orange.toc {
             #region 给单元格赋值
             for (int i = 0; i < bookmarkItems.Count; i++) {
                 BookmarkItem item = bookmarkItems[i];
-                // A title such as "3.Contract" is split into a serial number 3 in column 1 and the
-                // name "Contract" in column 2. Text after a second dot is dropped, and a
-                // non-numeric prefix makes int.Parse throw.
-                string[] strs = item.title.Split('.');
+                // A title such as "3.Contract v1.5" is split at its first dot into a serial number 3
+                // in column 1 and the name "Contract v1.5" in column 2; a title whose text before
+                // the first dot is not a number stays whole in column 2.
+                string[] strs = item.title.Split(new[] { '.' }, 2);
                 int rownumber = firstRowNamesIndex + i + 1;
                 excel.Range cell1Range = ((excel.Range)worksheet.Cells[rownumber, 1]);
                 excel.Range cell2Range = ((excel.Range)worksheet.Cells[rownumber, 2]);
@@ -70,8 +70,8 @@ namespace orange.toc {
                 cell3Range.HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
                 cell2Range.WrapText = true;
                 cell2Range.RowHeight = 30;
-                if(strs.Length > 1) {
-                    worksheet.Cells[rownumber, 1] = int.Parse(strs[0]);
+                if(strs.Length > 1 && int.TryParse(strs[0], out int serial)) {
+                    worksheet.Cells[rownumber, 1] = serial;
                     worksheet.Cells[rownumber, 2] = strs[1];
                 } else {
                     worksheet.Cells[rownumber, 2] = item.title;
@@ -88,16 +88,20 @@ namespace orange.toc {
 
         public string Generate(string targetFilePath, List<BookmarkItem> bookmarkItems) {
             // The workbook is saved and closed, Excel is quit, and the process is then killed by
-            // its window handle in case it stays running.
+            // its window handle in case it stays running; the closing also runs when filling or
+            // saving fails, without saving and so without a prompt.
             excel.Application excelApp = new excel.Application();
             excel.Workbook workbook = excelApp.Workbooks.Add(true);
-            excel.Worksheet worksheet = workbook.Worksheets.Add();
-            //填充单元格
-            FillCells(worksheet, bookmarkItems);
-            workbook.SaveAs(targetFilePath);
-            workbook.Close();
-            excelApp.Quit();
-            KillSpecialExcel(excelApp);
+            try {
+                excel.Worksheet worksheet = workbook.Worksheets.Add();
+                //填充单元格
+                FillCells(worksheet, bookmarkItems);
+                workbook.SaveAs(targetFilePath);
+            } finally {
+                workbook.Close(false);
+                excelApp.Quit();
+                KillSpecialExcel(excelApp);
+            }
             return targetFilePath;
         }
 

@@ -15,13 +15,16 @@ namespace orange.toc {
             bookmarkItems = new();
             var infile = srcFile;
             PdfReader pdfReader = new(infile);
-            PdfDocument pdfDoc = new(pdfReader);
+            using PdfDocument pdfDoc = new(pdfReader);
             PdfOutline outline = pdfDoc.GetOutlines(false);
             // Named destinations are passed along so that outline entries pointing at a name
             // rather than a page can still be resolved.
             PdfNameTree dest = pdfDoc.GetCatalog().GetNameTree(PdfName.Dests);
 
-            GetBookmark(outline, dest.GetNames(), pdfDoc);
+            // A PDF without bookmarks has no outline tree and gives an empty list.
+            if (outline != null) {
+                GetBookmark(outline, dest.GetNames(), pdfDoc);
+            }
 
             pdfDoc.Close();
         }
