@@ -121,7 +121,7 @@ namespace orange
                 {
                     PdfPage page = reader.GetPage(i);
                     // The page keeps its rotation, so a page turned to show upright stays upright.
-                    PdfPage newPage = reader.GetPage(i).CopyTo(pdfDoc);
+                    PdfPage newPage = page.CopyTo(pdfDoc);
                     pdfDoc.AddPage(newPage);
                 }
                 //给目录添加跳转链接
