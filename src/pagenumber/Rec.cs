@@ -1,17 +1,22 @@
 namespace orange.pagenumber {
-    internal interface IPagenumberPos {
-        /// <summary>
-        /// Returns the box for the page number on the given page. Coordinates have their origin at
-        /// the bottom left, and margin is the distance from the page edge to the box centre.
-        /// </summary>
-        Rec GetPos(int currentPage, float pageWidth, float pageHeight,float margin);
-        string GetName();
-    }
-    interface IPagenumberStyle {
-        /// <summary>
-        /// Formats the number for page out of totalPage.
-        /// </summary>
-        string GetPagenumberString(int page,int totalPage);
-        string GetName();
+    /// <summary>
+    /// An immutable box with its lower-left corner at x, y. pointX and pointY are the derived
+    /// centre. Example: (257.5, 15, 80, 30) has its centre at (297.5, 30).
+    /// </summary>
+    internal struct Rec {
+        public readonly float x;
+        public readonly float y;
+        public readonly float width;
+        public readonly float height;
+        public readonly float pointX;
+        public readonly float pointY;
+        public Rec(float x,float y, float width,float height) {
+            this.x = x;
+            this.y= y;
+            this.width= width;
+            this.height= height;
+            pointX = x + width / 2f;
+            pointY = y+height / 2f;
+        }
     }
 }
