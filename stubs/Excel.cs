@@ -8,6 +8,7 @@ using ClosedXML.Excel;
 namespace Microsoft.Office.Interop.Excel {
     public enum XlHAlign { xlHAlignCenter = -4108, xlHAlignLeft = -4131 }
     public enum XlVAlign { xlVAlignCenter = -4108 }
+    public enum XlLineStyle { xlContinuous = 1 }
 
     public class Application {
         // There is no Excel window.
@@ -83,9 +84,9 @@ namespace Microsoft.Office.Interop.Excel {
 
     public class Borders {
         internal IXLBorder border;
-        // 1 is a continuous line, drawn round and between all the cells.
-        public int LineStyle {
-            set => border.OutsideBorder = border.InsideBorder = value == 1 ? XLBorderStyleValues.Thin : XLBorderStyleValues.None;
+        // A continuous line is drawn round and between all the cells.
+        public XlLineStyle LineStyle {
+            set => border.OutsideBorder = border.InsideBorder = value == XlLineStyle.xlContinuous ? XLBorderStyleValues.Thin : XLBorderStyleValues.None;
         }
     }
 }

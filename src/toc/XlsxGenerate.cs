@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using excel = Microsoft.Office.Interop.Excel;
 using Excel = Microsoft.Office.Interop.Excel;
 namespace orange.toc {
     internal class XlsxGenerate : ITocGenerate {
@@ -26,31 +25,31 @@ namespace orange.toc {
 
         }
 
-        void FillCells(excel.Worksheet worksheet,List<BookmarkItem> bookmarkItems) {
+        void FillCells(Excel.Worksheet worksheet,List<BookmarkItem> bookmarkItems) {
             string[] firstRowNames = new string[] { "序号", "资料名称", "页码" };
             int colCount = firstRowNames.Length;
             // The first bookmark's title names the sheet, so an empty list throws here.
             string bookName = bookmarkItems[0].title + "目录";
-            ((excel.Range)worksheet.Columns[1, Type.Missing]).ColumnWidth = 10;
-            ((excel.Range)worksheet.Columns[2, Type.Missing]).ColumnWidth = 60;
-            ((excel.Range)worksheet.Columns[3, Type.Missing]).ColumnWidth = 10;
+            ((Excel.Range)worksheet.Columns[1, Type.Missing]).ColumnWidth = 10;
+            ((Excel.Range)worksheet.Columns[2, Type.Missing]).ColumnWidth = 60;
+            ((Excel.Range)worksheet.Columns[3, Type.Missing]).ColumnWidth = 10;
 
             // Row 1 spans all three columns as the title banner; the column headers go in row 2
             // and entries start at row 3.
-            excel.Range headerRange = worksheet.get_Range(worksheet.Cells[1, 1], worksheet.Cells[1, colCount]);
+            Excel.Range headerRange = worksheet.get_Range(worksheet.Cells[1, 1], worksheet.Cells[1, colCount]);
             headerRange.Merge();
             headerRange.Cells[1, 1] = bookName;
             headerRange.Font.Size = 26;
             headerRange.Font.Name = "宋体";
             headerRange.WrapText = true;
             headerRange.RowHeight = 50;
-            headerRange.VerticalAlignment = excel.XlVAlign.xlVAlignCenter;
-            headerRange.HorizontalAlignment = excel.XlHAlign.xlHAlignCenter;
+            headerRange.VerticalAlignment = Excel.XlVAlign.xlVAlignCenter;
+            headerRange.HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
             //填充表头
             int firstRowNamesIndex = 2;
             for(int i = 0; i < colCount; i++) {
                 worksheet.Cells[firstRowNamesIndex, i + 1] = firstRowNames[i];
-                excel.Range range = ((excel.Range)worksheet.Cells[firstRowNamesIndex, i + 1]);
+                Excel.Range range = ((Excel.Range)worksheet.Cells[firstRowNamesIndex, i + 1]);
                 range.HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
                 range.RowHeight = 30;
             }
@@ -62,9 +61,9 @@ namespace orange.toc {
                 // the first dot is not a number stays whole in column 2.
                 string[] strs = item.title.Split(new[] { '.' }, 2);
                 int rownumber = firstRowNamesIndex + i + 1;
-                excel.Range cell1Range = ((excel.Range)worksheet.Cells[rownumber, 1]);
-                excel.Range cell2Range = ((excel.Range)worksheet.Cells[rownumber, 2]);
-                excel.Range cell3Range = ((excel.Range)worksheet.Cells[rownumber, 3]);
+                Excel.Range cell1Range = ((Excel.Range)worksheet.Cells[rownumber, 1]);
+                Excel.Range cell2Range = ((Excel.Range)worksheet.Cells[rownumber, 2]);
+                Excel.Range cell3Range = ((Excel.Range)worksheet.Cells[rownumber, 3]);
                 cell1Range.HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
                 cell2Range.HorizontalAlignment = Excel.XlHAlign.xlHAlignLeft;
                 cell3Range.HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
@@ -82,7 +81,7 @@ namespace orange.toc {
             //画格线
             #endregion
             int rowCount = worksheet.UsedRange.CurrentRegion.Rows.Count;
-            worksheet.get_Range(worksheet.Cells[1, 1], worksheet.Cells[rowCount, colCount]).Borders.LineStyle = 1;
+            worksheet.get_Range(worksheet.Cells[1, 1], worksheet.Cells[rowCount, colCount]).Borders.LineStyle = Excel.XlLineStyle.xlContinuous;
 
         }
 
@@ -90,10 +89,10 @@ namespace orange.toc {
             // The workbook is saved and closed, Excel is quit, and the process is then killed by
             // its window handle in case it stays running; the closing also runs when filling or
             // saving fails, without saving and so without a prompt.
-            excel.Application excelApp = new excel.Application();
-            excel.Workbook workbook = excelApp.Workbooks.Add(true);
+            Excel.Application excelApp = new Excel.Application();
+            Excel.Workbook workbook = excelApp.Workbooks.Add(true);
             try {
-                excel.Worksheet worksheet = workbook.Worksheets.Add();
+                Excel.Worksheet worksheet = workbook.Worksheets.Add();
                 //填充单元格
                 FillCells(worksheet, bookmarkItems);
                 workbook.SaveAs(targetFilePath);
