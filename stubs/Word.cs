@@ -13,7 +13,7 @@ using W = DocumentFormat.OpenXml.Wordprocessing;
 
 namespace Microsoft.Office.Interop.Word {
     public enum WdSaveFormat { wdFormatText = 2, wdFormatXMLDocument = 12, wdFormatPDF = 17 }
-    public enum WdHorizontalLineAlignment { wdHorizontalLineAlignLeft = 0 }
+    public enum WdTabAlignment { wdAlignTabLeft = 0 }
     public enum WdTabLeader { wdTabLeaderDots = 1 }
 
     public class Application {

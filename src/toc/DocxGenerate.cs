@@ -37,7 +37,7 @@ namespace orange.toc {
             //设置带线制表符
             selection.ParagraphFormat.TabStops.ClearAll();
             TabStops tab = selection.ParagraphFormat.TabStops;
-            tab.Add(wordApp.CentimetersToPoints(14.6f), WdHorizontalLineAlignment.wdHorizontalLineAlignLeft, WdTabLeader.wdTabLeaderDots);
+            tab.Add(wordApp.CentimetersToPoints(14.6f), WdTabAlignment.wdAlignTabLeft, WdTabLeader.wdTabLeaderDots);
             #endregion
             // The Word instance is closed and quit after saving so no hidden Word process stays
             // running.
