@@ -13,8 +13,7 @@ namespace orange.toc {
             // Each parse starts a fresh list, so calling ParseToc again does not append to earlier
             // results.
             bookmarkItems = new();
-            var infile = srcFile;
-            PdfReader pdfReader = new(infile);
+            PdfReader pdfReader = new(srcFile);
             using PdfDocument pdfDoc = new(pdfReader);
             PdfOutline outline = pdfDoc.GetOutlines(false);
             // Named destinations are passed along so that outline entries pointing at a name
@@ -41,8 +40,8 @@ namespace orange.toc {
             }
             // This is a depth-first walk, so the list follows the outline's reading order with
             // parents before their children.
-            foreach (PdfOutline temp_outline in outline.GetAllChildren()) {
-                GetBookmark(temp_outline, names, pdfDoc);
+            foreach (PdfOutline child in outline.GetAllChildren()) {
+                GetBookmark(child, names, pdfDoc);
             }
         }
 
