@@ -130,7 +130,6 @@ namespace orange
                 pdfDoc.AddNamedDestination(destName, dest.GetPdfObject());
                 PdfOutline secondLevelOutline = rootOutline.AddOutline(srcFileName);
                 secondLevelOutline.AddAction(PdfAction.CreateGoTo(new PdfStringDestination(destName)));
-                rootOutline.GetAllChildren();
 
 
                 pageCounter += sourcePageCount;
@@ -208,11 +207,10 @@ namespace orange
             // Each imported file needs its own relationship id: acID1, acID2 and so on, raised
             // after every append.
             string altChunkId = altChunkIdPrefix + i.ToString();
-            string srdFile = sourceFiles[0];
             string dstFile = GetDstFilePath(sourceFiles[0], "docx");
             // The first file is copied whole as the base and any earlier output is overwritten; it
             // is dropped from the list, so only the rest are imported.
-            File.Copy(srdFile, dstFile, true);
+            File.Copy(sourceFiles[0], dstFile, true);
             List<string> leftFiles = sourceFiles.ToList();
             leftFiles.RemoveAt(0);
 
@@ -220,13 +218,6 @@ namespace orange
             {
                 MainDocumentPart mainPart = mainDocument.MainDocumentPart;
                 DocumentFormat.OpenXml.Wordprocessing.Document document = mainPart.Document;
-                Paragraph lastParagraph = document.Body.Descendants<Paragraph>().Last();
-                if (lastParagraph.ParagraphProperties is null)
-                {
-                    new ParagraphProperties();
-                }
-                lastParagraph.Descendants<Run>().FirstOrDefault();
-
                 foreach (string file in leftFiles)
                 {
                     AlternativeFormatImportPartType partType = AlternativeFormatImportPartType.WordprocessingML;
@@ -245,7 +236,6 @@ namespace orange
                     document.Save();
                     i += 1;
                     altChunkId = altChunkIdPrefix + i.ToString();
-                    altChunk = null;
                 }
             }
 
